@@ -33,8 +33,8 @@ public class Menu : MonoBehaviour
 
     public void NewGameClick()
     {
-        // Zero means no saved progress. Player and Player2 restore the score only when this
-        // matches their own level index.
+        // Zero means no saved progress. Each level restores the score only when this matches its
+        // own level index.
         PlayerPrefs.SetInt("LevelIndex", 0);//设置场景索引
         PlayerPrefs.SetInt("Score", 0);//设置游戏分数
 

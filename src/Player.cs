@@ -81,6 +81,7 @@ public class Player : MonoBehaviour
         SpawnStage();
         PlayAudio(StartAudio);
 
+        unlockedLevel = PlayerPrefs.GetInt("unlockedLevel");
         print("level1:" + unlockedLevel);
 
         // Ensures LevelIndex exists before it is read back below.

@@ -83,8 +83,8 @@ public class Player3 : MonoBehaviour
         int s = PlayerPrefs.GetInt("LevelIndex");
 
         print("issave:" + s);
-        // Score is restored only when the saved level index is 3.
-        if (s == 3)
+        // Score is restored only when the saved level index is 2, this level's own.
+        if (s == 2)
         {
             Score = PlayerPrefs.GetInt("Score");
             ScoreText.text = "得分：" + Score + "/100";
