@@ -15,7 +15,7 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 centerOfMass;
         bool sleeping;
-        internal BoxCollider restingOn;
+        BoxCollider restingOn;
 
         // Only ForceMode.Impulse is used: the velocity changes at once.
         public void AddForce(Vector3 force, ForceMode mode)
