@@ -177,10 +177,9 @@ public class Player : MonoBehaviour
         // The vertical impulse is always 5; only the horizontal part grows with charge.
         Rig.AddForce(new Vector3(0f, 5, 0f) + d * elapse * Force, ForceMode.Impulse);
         //模拟翻滚效果
-        if (d.x == 1)
+        if (d.x > d.z)
         {
-            // Exact equality with 1 holds only for a jump purely along x. Any other direction
-            // rolls about x instead.
+            // The next stage lies along +X or +Z: a jump mostly along x rolls about z.
             transform.DOLocalRotate(new Vector3(0f, 0f, -360), 0.6f, RotateMode.LocalAxisAdd);
         }
         else

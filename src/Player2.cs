@@ -159,7 +159,7 @@ public class Player2 : MonoBehaviour
         // The vertical impulse stays 5 regardless of charge.
         Rig.AddForce(new Vector3(0f, 5, 0f) + d * elapse * Force, ForceMode.Impulse);
         //模拟翻滚效果
-        if (d.x == 1)
+        if (d.x > d.z)
         {
             transform.DOLocalRotate(new Vector3(0f, 0f, -360), 0.6f, RotateMode.LocalAxisAdd);
         }

@@ -149,9 +149,8 @@ public class Player3 : MonoBehaviour
         Vector3 vector = (this.NextStage.position - base.transform.position).normalized;
         vector.y = 0f;
         this.Rig.AddForce(new Vector3(0f, 5f, 0f) + vector * elapse * this.Force, ForceMode.Impulse);
-        // The sideways direction is either pure +X or pure +Z with y zeroed, so an exact 1 on x
-        // picks the roll axis; any other heading spins about the X axis instead.
-        if (vector.x == 1f)
+        // The next stage lies along +X or +Z, so the larger of x and z picks the roll axis.
+        if (vector.x > vector.z)
         {
             base.transform.DOLocalRotate(UnityEngine.Vector3.back * 360f, 0.6f, RotateMode.LocalAxisAdd);
             return;
