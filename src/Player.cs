@@ -113,10 +113,10 @@ public class Player : MonoBehaviour
         NextStage = Instantiate(obj).transform;
         // The next platform lands 1.2 to 2.0 units from the current one, e.g. 1.6 along +z.
         NextStage.position = CurrentStage.transform.position + Directions[UnityEngine.Random.Range(0, Directions.Length)] * UnityEngine.Random.Range(1.2f, MaxDistance);
-        var random = UnityEngine.Random.Range(0.5f, 1f);
+        var size = UnityEngine.Random.Range(0.5f, 1f);
         // Width and depth share one random factor, so the top is always square, 0.5 to 1 units per
         // side.
-        NextStage.transform.localScale = new Vector3(random, 0.5f, random);
+        NextStage.transform.localScale = new Vector3(size, 0.5f, size);
         NextStage.GetComponent<Renderer>().material.color = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f),
             UnityEngine.Random.Range(0f, 1f));
 

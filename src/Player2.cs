@@ -105,8 +105,8 @@ public class Player2 : MonoBehaviour
         NextStage = Instantiate(obj).transform;
         // The next platform is placed 2.2 to 4.0 units away, e.g. 3.0 along +x.
         NextStage.position = CurrentStage.transform.position + Directions[UnityEngine.Random.Range(0, Directions.Length)] * UnityEngine.Random.Range(2.2f, MaxDistance);
-        var random = UnityEngine.Random.Range(0.5f, 1f);
-        NextStage.transform.localScale = new Vector3(random, 0.5f, random);
+        var size = UnityEngine.Random.Range(0.5f, 1f);
+        NextStage.transform.localScale = new Vector3(size, 0.5f, size);
         NextStage.GetComponent<Renderer>().material.color = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f),
             UnityEngine.Random.Range(0f, 1f));
         

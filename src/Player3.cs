@@ -6,12 +6,12 @@ using UnityEngine.UI;
 
 public class Player3 : MonoBehaviour
 {
-    public UnityEngine.UI.Button contiButton;
-    public UnityEngine.UI.Button newButton;
-    public UnityEngine.UI.Button returnButton;
-    public UnityEngine.UI.Image image1;
-    public UnityEngine.UI.Text showSave;
-    public UnityEngine.UI.Button SaveBack;
+    public Button contiButton;
+    public Button newButton;
+    public Button returnButton;
+    public Image image1;
+    public Text showSave;
+    public Button SaveBack;
     public int unlockedLevel;
 
     public int currentLevelIndex = 2;
@@ -80,11 +80,11 @@ public class Player3 : MonoBehaviour
             PlayerPrefs.Save();
         }
 
-        int s = PlayerPrefs.GetInt("LevelIndex");
+        int levelIndex = PlayerPrefs.GetInt("LevelIndex");
 
-        print("issave:" + s);
+        print("issave:" + levelIndex);
         // Score is restored only when the saved level index is 2, this level's own.
-        if (s == 2)
+        if (levelIndex == 2)
         {
             Score = PlayerPrefs.GetInt("Score");
             ScoreText.text = "得分：" + Score + "/100";
@@ -95,12 +95,12 @@ public class Player3 : MonoBehaviour
 
     private void SpawnStage()
     {
-        GameObject gameObject = this.BoxTemplates[UnityEngine.Random.Range(0, this.BoxTemplates.Length)];
-        this.NextStage = UnityEngine.Object.Instantiate<GameObject>(gameObject).transform;
+        GameObject obj = this.BoxTemplates[UnityEngine.Random.Range(0, this.BoxTemplates.Length)];
+        this.NextStage = Instantiate(obj).transform;
         // The next stage lands 1.2 to 2 units away along +X or +Z from the current stage.
         this.NextStage.position = this.CurrentStage.transform.position + this.Directions[UnityEngine.Random.Range(0, this.Directions.Length)] * UnityEngine.Random.Range(1.2f, this.MaxDistance);
-        float num = UnityEngine.Random.Range(0.2f, 0.6f);
-        this.NextStage.transform.localScale = new Vector3(num, 0.5f, num);
+        float size = UnityEngine.Random.Range(0.2f, 0.6f);
+        this.NextStage.transform.localScale = new Vector3(size, 0.5f, size);
         this.NextStage.GetComponent<Renderer>().material.color = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f));
     }
 
@@ -119,23 +119,23 @@ public class Player3 : MonoBehaviour
             // holding longer neither shrinks it further nor adds force beyond the one-second cap.
             if (Input.GetMouseButton(0) && this.CurrentStage.transform.localScale.y > 0.4f)
             {
-                this.Body.transform.localScale += new Vector3(1.5f, -1f, 1.5f) * 0.05f * UnityEngine.Time.deltaTime;
-                this.Head.transform.localPosition += new Vector3(0f, -1f, 0f) * 0.1f * UnityEngine.Time.deltaTime;
-                this.CurrentStage.transform.localScale += new Vector3(0f, -1f, 0f) * 0.15f * UnityEngine.Time.deltaTime;
-                this.CurrentStage.transform.localPosition += new Vector3(0f, -1f, 0f) * 0.15f * UnityEngine.Time.deltaTime;
+                this.Body.transform.localScale += new Vector3(1.5f, -1f, 1.5f) * 0.05f * Time.deltaTime;
+                this.Head.transform.localPosition += new Vector3(0f, -1f, 0f) * 0.1f * Time.deltaTime;
+                this.CurrentStage.transform.localScale += new Vector3(0f, -1f, 0f) * 0.15f * Time.deltaTime;
+                this.CurrentStage.transform.localPosition += new Vector3(0f, -1f, 0f) * 0.15f * Time.deltaTime;
             }
             if (Input.GetMouseButtonUp(0))
             {
                 this.EnableInput = false;
                 this.audioSource.Stop();
-                float num = Time.time - this.StartAddForceTime;
+                float elapse = Time.time - this.StartAddForceTime;
                 // Hold time is capped at one second, so the sideways impulse is at most Force, 4.
-                if (num > 1f)
+                if (elapse > 1f)
                 {
-                    num = 1f;
+                    elapse = 1f;
                 }
                 this.Particle.SetActive(false);
-                this.OnJump(num);
+                this.OnJump(elapse);
                 this.Body.transform.DOScale(0.1f, 0.2f);
                 this.Head.transform.DOLocalMoveY(0.29f, 0.2f, false);
                 this.CurrentStage.transform.DOLocalMoveY(this.StageInitPos.y, 0.4f, false);
@@ -146,16 +146,16 @@ public class Player3 : MonoBehaviour
 
     private void OnJump(float elapse)
     {
-        Vector3 vector = (this.NextStage.position - base.transform.position).normalized;
-        vector.y = 0f;
-        this.Rig.AddForce(new Vector3(0f, 5f, 0f) + vector * elapse * this.Force, ForceMode.Impulse);
+        Vector3 d = (this.NextStage.position - base.transform.position).normalized;
+        d.y = 0f;
+        this.Rig.AddForce(new Vector3(0f, 5f, 0f) + d * elapse * this.Force, ForceMode.Impulse);
         // The next stage lies along +X or +Z, so the larger of x and z picks the roll axis.
-        if (vector.x > vector.z)
+        if (d.x > d.z)
         {
-            base.transform.DOLocalRotate(UnityEngine.Vector3.back * 360f, 0.6f, RotateMode.LocalAxisAdd);
+            base.transform.DOLocalRotate(Vector3.back * 360f, 0.6f, RotateMode.LocalAxisAdd);
             return;
         }
-        base.transform.DOLocalRotate(UnityEngine.Vector3.left * 360f, 0.6f, RotateMode.LocalAxisAdd);
+        base.transform.DOLocalRotate(Vector3.left * 360f, 0.6f, RotateMode.LocalAxisAdd);
     }
 
     private void OnCollisionEnter(Collision collision)
@@ -174,13 +174,13 @@ public class Player3 : MonoBehaviour
             this.PlayerDie();
             return;
         }
-        Transform transform = collision.transform.Find("RolesPos");
-        transform.position = base.transform.position;
+        Transform RolesPos = collision.transform.Find("RolesPos");
+        RolesPos.position = base.transform.position;
         // RolesPos was moved to the player's world position, so its local x and z give the landing
         // point in the stage's own space; inside ±0.5 on both means on top of the box.
-        if (transform.localPosition.x < 0.5f && transform.localPosition.x > -0.5f)
+        if (RolesPos.localPosition.x < 0.5f && RolesPos.localPosition.x > -0.5f)
         {
-            if (transform.localPosition.z < 0.5f && transform.localPosition.z > -0.5f)
+            if (RolesPos.localPosition.z < 0.5f && RolesPos.localPosition.z > -0.5f)
             {
                 // A landing back on the current stage re-enables input without scoring or
                 // spawning.
@@ -216,13 +216,13 @@ public class Player3 : MonoBehaviour
 
     private void AddScore()
     {
-        Vector3 a = base.transform.position;
+        Vector3 pos = base.transform.position;
         // Height is ignored so only the horizontal offset from the stage centre counts against the
         // 0.1 radius.
-        a.y = this.CurrentStage.transform.position.y;
+        pos.y = this.CurrentStage.transform.position.y;
         // A centre hit doubles the previous reward: three centre hits in a row give 2, 4 and 8
         // points; any off-centre landing resets the reward to 1.
-        if (Vector3.Distance(a, this.CurrentStage.transform.position) < 0.1f)
+        if (Vector3.Distance(pos, this.CurrentStage.transform.position) < 0.1f)
         {
             this.LastReward *= 2;
             print("跳到中心，分数翻倍");
