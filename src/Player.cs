@@ -97,7 +97,7 @@ public class Player : MonoBehaviour
 
 
         // The saved score is restored only when the save was made from this level (index 1).
-        if (levelIndex == 1)//判断是否有进度，加载
+        if (levelIndex == currentLevelIndex)//判断是否有进度，加载
         {
             Score = PlayerPrefs.GetInt("Score");//读取得分
             ScoreText.text = "得分：" + Score + "/100";

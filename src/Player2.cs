@@ -86,7 +86,7 @@ public class Player2 : MonoBehaviour
         print("issave:" + levelIndex);
 
 
-        if (levelIndex == 3)//判断是否有进度，加载
+        if (levelIndex == currentLevelIndex)//判断是否有进度，加载
         {
             Score = PlayerPrefs.GetInt("Score");//读取得分
             ScoreText.text = "得分：" + Score + "/100";

@@ -83,8 +83,8 @@ public class Player3 : MonoBehaviour
         int levelIndex = PlayerPrefs.GetInt("LevelIndex");
 
         print("issave:" + levelIndex);
-        // Score is restored only when the saved level index is 2, this level's own.
-        if (levelIndex == 2)
+        // Score is restored only when the saved level index is this level's own.
+        if (levelIndex == currentLevelIndex)
         {
             Score = PlayerPrefs.GetInt("Score");
             ScoreText.text = "得分：" + Score + "/100";
