@@ -137,8 +137,8 @@ public class Player3 : MonoBehaviour
                 this.Particle.SetActive(false);
                 this.OnJump(elapse);
                 this.Body.transform.DOScale(0.1f, 0.2f);
-                this.Head.transform.DOLocalMoveY(0.29f, 0.2f, false);
-                this.CurrentStage.transform.DOLocalMoveY(this.StageInitPos.y, 0.4f, false);
+                this.Head.transform.DOLocalMoveY(0.29f, 0.2f);
+                this.CurrentStage.transform.DOLocalMoveY(this.StageInitPos.y, 0.4f);
                 this.CurrentStage.transform.DOScaleY(this.StageInitScale.y, 0.4f);
             }
         }
@@ -237,7 +237,7 @@ public class Player3 : MonoBehaviour
 
     private void MoveCamera()
     {
-        Camera.main.transform.DOMove(base.transform.position + this.CameraRelativePosition, 1f, false);
+        Camera.main.transform.DOMove(base.transform.position + this.CameraRelativePosition, 1f);
     }
 
     public void OnGameOver()

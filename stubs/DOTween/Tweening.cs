@@ -26,13 +26,13 @@ namespace DG.Tweening
             Tween.Run(p => target.localScale.y = Lerp(from, endValue, p), duration);
         }
 
-        public static void DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static void DOLocalMoveY(this Transform target, float endValue, float duration)
         {
             var from = target.localPosition.y;
             Tween.Run(p => target.localPosition.y = Lerp(from, endValue, p), duration);
         }
 
-        public static void DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static void DOMove(this Transform target, Vector3 endValue, float duration)
         {
             var from = target.position;
             Tween.Run(p => target.position = Lerp(from, endValue, p), duration);
